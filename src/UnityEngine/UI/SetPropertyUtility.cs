@@ -1,0 +1,38 @@
+namespace UnityEngine.UI
+{
+    internal static class SetPropertyUtility
+    {
+        /// <summary>
+        /// Returns true only when the stored value changed, so callers can skip redundant updates.
+        /// Channels are compared exactly.
+        /// </summary>
+        public static bool SetColor(ref Color currentValue, Color newValue)
+        {
+            if(currentValue.r == newValue.r && currentValue.g == newValue.g && currentValue.b == newValue.b && currentValue.a == newValue.a)
+                return false;
+
+            currentValue = newValue;
+            return true;
+        }
+
+        public static bool SetStruct<T>(ref T currentValue, T newValue) where T : struct
+        {
+            if(currentValue.Equals(newValue))
+                return false;
+
+            currentValue = newValue;
+            return true;
+        }
+
+        public static bool SetClass<T>(ref T currentValue, T newValue) where T : class
+        {
+            // Null against non-null counts as a change. Equality otherwise uses the current
+            // value's Equals.
+            if((currentValue == null && newValue == null) || (currentValue != null && currentValue.Equals(newValue)))
+                return false;
+
+            currentValue = newValue;
+            return true;
+        }
+    }
+}
