@@ -18,6 +18,27 @@ public class XGameCenterWaper
 
     public static void authenticateGameCenter(Action<int, string, string, string> on_callback)
     {
+        if (!Social.localUser.authenticated)
+        {
+            Social.localUser.Authenticate((bool success) =>
+            {
+                gameCenterState = success;
+                if (success)
+                {
+                    on_callback(AUTH_SUCCESS, Social.localUser.id, Social.localUser.userName, Core.Resource.Utils.Md5(Social.localUser.id + "xxoo" + Application.identifier));
+                }
+                else
+                {
+                    XDebug.Log("GameCenter：Authentication failed.");
+                    on_callback(AUTH_FAILED, string.Empty, string.Empty, string.Empty);
+                }
+            });
+        }
+        else
+        {
+            gameCenterState = true;
+            on_callback(AUTH_ED, Social.localUser.id, Social.localUser.userName, Core.Resource.Utils.Md5(Social.localUser.id + "xxoo" + Application.identifier));
+        }
     }
 
     /// <summary>

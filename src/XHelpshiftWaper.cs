@@ -1,6 +1,5 @@
 using UnityEngine;
 using XLua;
-using Stores;
 using Core;
 using DG.Tweening;
 

@@ -1,0 +1,13 @@
+namespace HotUpdate
+{
+    public enum PROGRESS_TAG
+    {
+        CheckVersioning,
+        UpdateListing,
+        UpdatePregress,
+        UpdateOk,
+        NotNetwork,
+        UploadLua,
+        ReInstall
+    }
+}

@@ -1,0 +1,6 @@
+public enum TransitionType
+{
+    Click,
+    Color,
+    AnchorPos
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UtilsWaper
+{
+    public static string getDeviceID()
+    {
+        return SystemInfo.deviceUniqueIdentifier;
+    }
+}
