@@ -36,7 +36,9 @@ function __xlua_setclass(name, cls)
     end
 end
 table.insert(package.searchers, 2, function(name)
-    return __xlua_load(name) or ('\n\tno custom loader for ' .. name)
+    local loaded = __xlua_load(name)
+    if type(loaded) == 'string' then error(loaded, 0) end
+    return loaded or ('\n\tno custom loader for ' .. name)
 end)";
 
         internal readonly NLua.Lua lua = new NLua.Lua();
@@ -66,13 +68,24 @@ end)";
             return AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetType(typeName) != null)?.GetName().Name;
         }
 
-        /// <summary>require's searcher: the first loader that gives bytes for the module.</summary>
-        public NLua.LuaFunction Load(string name)
+        /// <summary>
+        /// require's searcher: the chunk of the first loader that gives bytes for the module, or the
+        /// message of a loader that refuses it.
+        /// </summary>
+        public object Load(string name)
         {
             foreach (CustomLoader loader in loaders)
             {
                 string path = name;
-                byte[] bytes = loader(ref path);
+                byte[] bytes;
+                try
+                {
+                    bytes = loader(ref path);
+                }
+                catch (Exception e)
+                {
+                    return e.Message;
+                }
                 if (bytes != null)
                     return lua.LoadString(bytes, "@" + path);
             }
