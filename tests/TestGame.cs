@@ -26,7 +26,7 @@ function onapplicationpause_lua(pause) paused = pause end";
             + "_t_s_ = { " + sdkIds + ", isDebug = " + isDebug.ToString().ToLower() + " }";
     }
 
-    public static void Start(string hotConfig = null, GameObject hotUpdateGO = null)
+    public static void Start(string hotConfig = null, GameObject hotUpdateGO = null, Action layOut = null)
     {
         CsMain.Instance.stopGame();
         ReadOnly = Directory.CreateTempSubdirectory().FullName;
@@ -36,6 +36,7 @@ function onapplicationpause_lua(pause) paused = pause end";
         CsMain.PUBLIC_KEY = Convert.ToBase64String(key.ExportCspBlob(false));
         WriteLua(ReadOnly, "HotConfig", hotConfig ?? Config());
         WriteLua(ReadOnly, Entry, Hooks);
+        layOut?.Invoke();
         CsStart start = new GameObject("CsStart").AddComponent<CsStart>();
         start.startCanvas = new GameObject("StartCanvas");
         start.hotUpdateGO = hotUpdateGO;
