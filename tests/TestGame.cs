@@ -69,6 +69,7 @@ function onapplicationpause_lua(pause) paused = pause end";
 
     public static object Lua(string chunk)
     {
-        return CsMain.Instance.luaEnv.DoString(chunk)[0];
+        object[] results = CsMain.Instance.luaEnv.DoString(chunk);
+        return results.Length > 0 ? results[0] : null;
     }
 }
