@@ -41,10 +41,10 @@ namespace UnityEngine
             try
             {
                 using HttpResponseMessage response = await client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead);
+                length = response.Content.Headers.ContentLength ?? 0;
                 responseHeaders = new Dictionary<string, string> {
                     { "STATUS", "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase },
-                    { "CONTENT-LENGTH", (response.Content.Headers.ContentLength ?? 0).ToString() } };
-                length = response.Content.Headers.ContentLength ?? 0;
+                    { "CONTENT-LENGTH", length.ToString() } };
                 if (!response.IsSuccessStatusCode)
                     error = (int)response.StatusCode + " " + response.ReasonPhrase;
                 using Stream stream = await response.Content.ReadAsStreamAsync();

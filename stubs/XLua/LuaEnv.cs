@@ -178,9 +178,10 @@ end)";
             if (data == null || data.Length == 0)
                 return null;
             int size = rsa.KeySize / 8;
-            if (data.Length < size || !rsa.VerifyData(data[size..], data[..size], HashAlgorithmName.SHA1, RSASignaturePadding.Pkcs1))
+            byte[] content = data.Length < size ? null : data[size..];
+            if (content == null || !rsa.VerifyData(content, data[..size], HashAlgorithmName.SHA1, RSASignaturePadding.Pkcs1))
                 throw new InvalidProgramException(filepath + " has invalid signature!");
-            return data[size..];
+            return content;
         }
 
         public static implicit operator LuaEnv.CustomLoader(SignatureLoader signatureLoader)

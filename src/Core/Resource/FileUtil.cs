@@ -34,8 +34,9 @@ namespace Core.Resource
 
         public static void deleteDirs(string path)
         {
-            if (Directory.Exists(GetWritePath(path)))
-                Directory.Delete(GetWritePath(path), true);
+            string dir = GetWritePath(path);
+            if (Directory.Exists(dir))
+                Directory.Delete(dir, true);
         }
 
         public static bool Save(char[] data, string path)
@@ -64,7 +65,8 @@ namespace Core.Resource
         /// <summary>A URL for WWW: the write folder's copy when there is one, else the read-only one.</summary>
         public static string GetWWWFixPath(string path)
         {
-            return "file://" + (File.Exists(GetWritePath(path)) ? GetWritePath(path) : GetReadOnlyPath(path));
+            string written = GetWritePath(path);
+            return "file://" + (File.Exists(written) ? written : GetReadOnlyPath(path));
         }
     }
 
