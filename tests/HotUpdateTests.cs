@@ -104,7 +104,13 @@ public class HotUpdateTests : IDisposable
         List<PROGRESS_TAG> tags = new List<PROGRESS_TAG>();
         UpdateMgr.Instance.startUpdate((tag, figures) => tags.Add(tag), tags.Add);
         FramesUntil(() => tags.Contains(PROGRESS_TAG.UpdatePregress));
-        TestGame.Frame(10);
+        // The download reports its progress every frame until it has been checked and refused.
+        int reported;
+        do
+        {
+            reported = tags.Count;
+            TestGame.Frame();
+        } while (tags.Count > reported);
 
         Assert.DoesNotContain(PROGRESS_TAG.UpdateOk, tags);
         Assert.False(File.Exists(TestGame.Write + "/" + EntryFile));
@@ -125,16 +131,20 @@ public class HotUpdateTests : IDisposable
     [Fact]
     public void ADifferentInstallWipesTheDownloadedFolders()
     {
-        TestGame.Start();
+        TestGame.Start(TestGame.Config(host: "127.0.0.1:" + port));
         Publish();
         File.WriteAllText(TestGame.Write + "/_inst", "an older install");
         TestGame.WriteLua(TestGame.Write, "c347e2f1c99fe32d7eb6c7b4735facd2.old", "");
         Directory.CreateDirectory(TestGame.Write + "/info");
 
-        UpdateMgr.Instance.startUpdate((tag, figures) => { }, tag => { });
+        List<PROGRESS_TAG> completed = new List<PROGRESS_TAG>();
+        UpdateMgr.Instance.startUpdate((tag, figures) => { }, completed.Add);
 
         Assert.False(Directory.Exists(TestGame.Write + "/c347e2f1c99fe32d7eb6c7b4735facd2"));
         Assert.False(Directory.Exists(TestGame.Write + "/info"));
         Assert.Equal(Bin("1.0.0.0|1|b"), File.ReadAllText(TestGame.Write + "/_inst"));
+        // The rest of the update would download into those folders: it is let end after the checks.
+        FramesUntil(() => completed.Count > 0);
+        Assert.Equal(new[] { PROGRESS_TAG.UpdateOk }, completed);
     }
 }
