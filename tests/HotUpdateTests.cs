@@ -105,12 +105,13 @@ public class HotUpdateTests : IDisposable
         UpdateMgr.Instance.startUpdate((tag, figures) => tags.Add(tag), tags.Add);
         FramesUntil(() => tags.Contains(PROGRESS_TAG.UpdatePregress));
         // The download reports its progress every frame until it has been checked and refused.
-        int reported;
-        do
+        int reported = -1;
+        FramesUntil(() =>
         {
+            bool quiet = tags.Count == reported;
             reported = tags.Count;
-            TestGame.Frame();
-        } while (tags.Count > reported);
+            return quiet;
+        });
 
         Assert.DoesNotContain(PROGRESS_TAG.UpdateOk, tags);
         Assert.False(File.Exists(TestGame.Write + "/" + EntryFile));
