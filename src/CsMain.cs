@@ -57,7 +57,8 @@ public class CsMain : PersistentSingleton<CsMain> {
         WWW www = new WWW(filepath);
         while(!www.isDone)
             System.Threading.Thread.Sleep(1);
-        all = www.bytes;
+        all = www.error == null ? www.bytes : null;
+        www.Dispose();
         return all;
     }
 
@@ -146,7 +147,9 @@ public class CsMain : PersistentSingleton<CsMain> {
 		UnityEngine.Time.timeScale = 1.0f;
 		UnityEngine.Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
-        // Any earlier Lua environment is discarded so a restart begins from a fresh state.
+        // Any earlier Lua environment is discarded, with the hooks it defined, so a restart begins
+        // from a fresh state.
+        updateCall = lateUpdateCall = appFocusCall = appPauseCall = null;
         LuaEnvSingleton.destroyEnv();
         luaEnv = LuaEnvSingleton.Instance;
 

@@ -28,6 +28,7 @@ public class LuaEnvSingleton
         if (null != instance)
         {
             instance.FullGc();
+            instance.Dispose();
             instance = null;
         }
 

@@ -347,7 +347,8 @@ public class ScrollSnap : UIBehaviour, IBeginDragHandler, IEndDragHandler
         if(snap_callbacks != null)
         {
             for (int i = 0; i < snap_callbacks.Count; i++)
-                snap_callbacks[i](index);
+                if(snap_callbacks[i] != null)
+                    snap_callbacks[i](index);
         }
     }
 
@@ -365,15 +366,15 @@ public class ScrollSnap : UIBehaviour, IBeginDragHandler, IEndDragHandler
 
     public virtual void RemoveSnapListener(int idx)
     {
-        // Converts the 1-based handle to a list position. Removing one shifts later listeners down
-        // by one.
+        // Converts the 1-based handle to a list position. The slot is emptied, not removed, so the
+        // other handles stay valid.
         idx --;
         if(idx<0)
             return;
         if(snap_callbacks == null || snap_callbacks.Count == 0)
             return;
 
-        snap_callbacks.RemoveAt(idx);
+        snap_callbacks[idx] = null;
     }
 
     public virtual void RemoveSnapListener()

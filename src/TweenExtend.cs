@@ -91,6 +91,7 @@ public class TweenExtend : UIBehaviour, IPointerDownHandler, IPointerUpHandler, 
                     graphic.DOKill();
                     graphic.color = BeginCol;
                     Tweener tweener = graphic.DOColor(EndCol,ColDuration);
+                    tweener.SetEase(ColEase);
                     if(ColLoop)
                         tweener.SetLoops(-1,LoopType.Yoyo);
                 }

@@ -25,7 +25,7 @@ public class XGoogleGameWaper
                     // PlayGamesLocalUser name cannot be used on IOS platform
                     PlayGamesLocalUser pLayer = (PlayGamesLocalUser)Social.localUser;
 
-                    on_callback(AUTH_SUCCESS, Social.localUser.id, Social.localUser.userName, Core.Resource.Utils.Md5(Social.localUser.id + "xxoo" + Application.identifier));
+                    on_callback(AUTH_SUCCESS, Social.localUser.id, Social.localUser.userName, pLayer.GetIdToken());
                 }
                 else
                 {

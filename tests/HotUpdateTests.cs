@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -15,6 +16,9 @@ public class HotUpdateTests : IDisposable
 {
     const string EntryFile = "c347e2f1c99fe32d7eb6c7b4735facd2/64fea43893b845d96ac6cb974b3a5d23.lu";
     readonly Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
+    // Answers given in turn before a path's file, null answering 404; and every path asked for.
+    readonly Dictionary<string, Queue<byte[]>> firstAnswers = new Dictionary<string, Queue<byte[]>>();
+    readonly ConcurrentQueue<string> asked = new ConcurrentQueue<string>();
     readonly HttpListener listener = new HttpListener();
     readonly int port;
 
@@ -33,8 +37,12 @@ public class HotUpdateTests : IDisposable
             {
                 HttpListenerContext context;
                 try { context = listener.GetContext(); } catch (HttpListenerException) { return; }
+                string path = context.Request.Url.AbsolutePath;
+                asked.Enqueue(path);
                 byte[] body;
-                context.Response.StatusCode = files.TryGetValue(context.Request.Url.AbsolutePath, out body) ? 200 : 404;
+                Queue<byte[]> first;
+                bool found = firstAnswers.TryGetValue(path, out first) && first.Count > 0 ? (body = first.Dequeue()) != null : files.TryGetValue(path, out body);
+                context.Response.StatusCode = found ? 200 : 404;
                 context.Response.OutputStream.Write(body ?? new byte[0]);
                 context.Response.Close();
             }
@@ -54,8 +62,8 @@ public class HotUpdateTests : IDisposable
         return Bin("{\"version_list\":[{\"n\":\"" + EntryFile + "\",\"m\":\"" + (md5 ?? Md5(entry)) + "\",\"s\":" + entry.Length + "}]}");
     }
 
-    // The bundled version 1, and version 2 on the server with a newer entry script.
-    void Publish(string minimum = "1.0.0.0", bool corrupt = false)
+    // The bundled version 1, and version 2 on the server with a newer entry script, which it returns.
+    byte[] Publish(string minimum = "1.0.0.0")
     {
         byte[] bundled = TestGame.Sign(TestGame.Hooks + "\nversion = 1");
         byte[] newer = TestGame.Sign(TestGame.Hooks + "\nversion = 2");
@@ -65,7 +73,8 @@ public class HotUpdateTests : IDisposable
         File.WriteAllText(TestGame.ReadOnly + "/info/vjbin", VersionList(bundled));
         files["/d/ios_res/v3/m_v_d"] = Encoding.ASCII.GetBytes(Bin(minimum + "|2|r"));
         files["/d/ios_res/info/vjbinr"] = Encoding.ASCII.GetBytes(VersionList(newer));
-        files["/d/ios_res/" + EntryFile + Md5(newer)] = corrupt ? TestGame.Sign("tampered") : newer;
+        files["/d/ios_res/" + EntryFile + Md5(newer)] = newer;
+        return newer;
     }
 
     void StartWithHotUpdate()
@@ -96,25 +105,39 @@ public class HotUpdateTests : IDisposable
         Assert.Equal(Bin("1.0.0.0|2|r"), File.ReadAllText(TestGame.Write + "/v3/m_v_d"));
     }
 
+    List<PROGRESS_TAG> UpdateUntilItEnds()
+    {
+        List<PROGRESS_TAG> completed = new List<PROGRESS_TAG>();
+        UpdateMgr.Instance.startUpdate((tag, figures) => { }, completed.Add);
+        FramesUntil(() => completed.Count > 0);
+        return completed;
+    }
+
     [Fact]
-    public void ADownloadWhoseMd5DoesNotMatchIsNotSaved()
+    public void ADownloadWhoseMd5DoesNotMatchIsNotSavedButAskedForAgain()
     {
         TestGame.Start(TestGame.Config(host: "127.0.0.1:" + port));
-        Publish(corrupt: true);
-        List<PROGRESS_TAG> tags = new List<PROGRESS_TAG>();
-        UpdateMgr.Instance.startUpdate((tag, figures) => tags.Add(tag), tags.Add);
-        FramesUntil(() => tags.Contains(PROGRESS_TAG.UpdatePregress));
-        // The download reports its progress every frame until it has been checked and refused.
-        int reported = -1;
-        FramesUntil(() =>
-        {
-            bool quiet = tags.Count == reported;
-            reported = tags.Count;
-            return quiet;
-        });
+        byte[] newer = Publish();
+        firstAnswers["/d/ios_res/" + EntryFile + Md5(newer)] = new Queue<byte[]>(new[] { TestGame.Sign("tampered") });
 
-        Assert.DoesNotContain(PROGRESS_TAG.UpdateOk, tags);
-        Assert.False(File.Exists(TestGame.Write + "/" + EntryFile));
+        Assert.Equal(new[] { PROGRESS_TAG.UpdateOk }, UpdateUntilItEnds());
+        Assert.Equal(newer, File.ReadAllBytes(TestGame.Write + "/" + EntryFile));
+    }
+
+    [Fact]
+    public void BadAnswersForTheVersionAndItsListAreAskedForAgain()
+    {
+        TestGame.Start(TestGame.Config(host: "127.0.0.1:" + port));
+        Publish();
+        AppConst.miniVersion = "1.0.0.0"; // as an earlier update in this run left it
+        byte[] errorPage = Encoding.ASCII.GetBytes("<html>error</html>");
+        firstAnswers["/d/ios_res/v3/m_v_d"] = new Queue<byte[]>(new[] { Encoding.ASCII.GetBytes(Bin("1.0.0.0|2")), errorPage });
+        firstAnswers["/d/ios_res/info/vjbinr"] = new Queue<byte[]>(new[] { null, errorPage });
+
+        Assert.Equal(new[] { PROGRESS_TAG.UpdateOk }, UpdateUntilItEnds());
+        Assert.Equal(Bin("1.0.0.0|2|r"), File.ReadAllText(TestGame.Write + "/v3/m_v_d"));
+        // No list is asked for under a version that was not read.
+        Assert.DoesNotContain("/d/ios_res/info/vjbin", asked);
     }
 
     [Fact]

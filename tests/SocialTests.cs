@@ -24,7 +24,7 @@ public class SocialTests
         Assert.Equal("2|||", SignIn("XGoogleGameWaper.authenticateGoogle"));
 
         PlayGamesPlatform.PlayerId = "p1";
-        Assert.Equal("0|p1|Ann|" + Core.Resource.Utils.Md5("p1xxoo" + Application.identifier), SignIn("XGoogleGameWaper.authenticateGoogle"));
+        Assert.Equal("0|p1|Ann|id-token", SignIn("XGoogleGameWaper.authenticateGoogle"));
         Assert.Equal("1|p1|Ann|id-token", SignIn("XGoogleGameWaper.authenticateGoogle"));
     }
 
@@ -36,9 +36,9 @@ public class SocialTests
         Assert.False(XGameCenterWaper.gameCenterState);
 
         PlayGamesPlatform.PlayerId = "p1";
-        Assert.StartsWith("0|p1|Ann|", SignIn("XGameCenterWaper.authenticateGameCenter"));
+        Assert.Equal("0|p1|Ann|", SignIn("XGameCenterWaper.authenticateGameCenter"));
         Assert.True(XGameCenterWaper.gameCenterState);
-        Assert.StartsWith("1|p1|Ann|", SignIn("XGameCenterWaper.authenticateGameCenter"));
+        Assert.Equal("1|p1|Ann|", SignIn("XGameCenterWaper.authenticateGameCenter"));
     }
 
     [Fact]

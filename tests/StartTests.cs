@@ -38,6 +38,20 @@ public class StartTests
     }
 
     [Fact]
+    public void ARestartWithAHotUpdateObjectDisposesTheOldLuaEnvironment()
+    {
+        TestGame.Start();
+        XLua.LuaEnv old = CsMain.Instance.luaEnv;
+        GameObject hotUpdateGO = new GameObject("HotUpdate");
+        hotUpdateGO.SetActive(false);
+        TestGame.Start(hotUpdateGO: hotUpdateGO);
+        Engine.ApplicationFocus(true);
+
+        Assert.False(CsMain.Instance.isStart);
+        Assert.ThrowsAny<Exception>(() => old.DoString("return 1"));
+    }
+
+    [Fact]
     public void DashIdsSkipTheirSdksAndATestDeviceLogs()
     {
         AppsFlyer.appId = null;

@@ -70,14 +70,16 @@ public class UiTests
         ScrollSnap snap = Scroll<NearestSnap>(3);
         List<string> heard = new List<string>();
         int first = snap.AddSnapListener(i => heard.Add("first " + i));
-        snap.AddSnapListener(i => heard.Add("second " + i));
+        int second = snap.AddSnapListener(i => heard.Add("second " + i));
+        snap.AddSnapListener(i => heard.Add("third " + i));
         snap.scrollRect.content.position = new Vector3(-280, 0, 0);
         snap.RemoveSnapListener(first);
+        snap.RemoveSnapListener(second);
         Drag(snap, -50);
         snap.RemoveSnapListener();
         Drag(snap, 50);
 
-        Assert.Equal(new[] { "second 2" }, heard);
+        Assert.Equal(new[] { "third 2" }, heard);
         Assert.Equal(100, snap.scrollRect.content.GetChild(2).position.x, 3);
     }
 

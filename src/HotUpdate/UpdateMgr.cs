@@ -68,7 +68,7 @@ namespace HotUpdate
 
         string getUrlTimeVersion()
         {
-            return "?v=" + DateTime.Now.ToString("yyyymmddhhmmss"); ;
+            return "?v=" + DateTime.Now.ToString("yyyyMMddHHmmss"); ;
         }
 
 
@@ -290,9 +290,11 @@ namespace HotUpdate
 
             down_index++;
 
-            if (down_index >= total_file_num)
+            if (down_index >= updateList.Count)
             {
                 XDebug.Log("已经下载完了down_index：" + down_index + "  -  total_file_num：" + total_file_num);
+                // Stays on the last file, so a file queued again after it is still reached.
+                down_index--;
                 return;
             }
 
@@ -319,6 +321,8 @@ namespace HotUpdate
                 }
             }, (DownloadInfo info) =>
             {
+                // A failed file is queued again, so the update ends only once every file is saved.
+                updateList.Add(item);
                 next_down(updateCallBack);
                 XDebug.LogError("更新文件失败：" + item.n);
                 
@@ -442,6 +446,7 @@ namespace HotUpdate
                     {
                         _onProgressCallBack(PROGRESS_TAG.NotNetwork, null);
                         http_get(AppConst.UpdateResUrl, "v3/m_v_d", verOnSuccess, verOnError);
+                        return;
                     }
                 }
                 catch (FormatException)
@@ -449,12 +454,14 @@ namespace HotUpdate
                     XDebug.LogWarning("格式化错误Unable to parse ");
                     _onProgressCallBack(PROGRESS_TAG.NotNetwork, null);
                     http_get(AppConst.UpdateResUrl, "v3/m_v_d", verOnSuccess, verOnError);
+                    return;
                 }
                 catch (OverflowException)
                 {
                     Debug.Log("溢出OverflowException");
                     _onProgressCallBack(PROGRESS_TAG.NotNetwork, null);
                     http_get(AppConst.UpdateResUrl, "v3/m_v_d", verOnSuccess, verOnError);
+                    return;
                 }
 
                 if (AppConst.miniVersion == "100")
@@ -517,9 +524,19 @@ namespace HotUpdate
                 {
                     Debug.Log("vjbin溢出OverflowException");
                 }
+                if (res == string.Empty)
+                {
+                    _onProgressCallBack(PROGRESS_TAG.NotNetwork, null);
+                    remoteVersionList(callback);
+                    return;
+                }
                 temp_remote_list = JsonUtility.FromJson<VersionList>(res);
                 callback(temp_remote_list);
-            }, null);
+            }, (error_state) =>
+            {
+                _onProgressCallBack(PROGRESS_TAG.NotNetwork, null);
+                remoteVersionList(callback);
+            });
         }
 
         /**
@@ -622,7 +639,14 @@ namespace HotUpdate
                         fileSize = memoryStream.Length;
                         res = FileUtil.Save(memoryStream, savePath);
                         memoryStream.Close();
-                        onSuccess();
+                        if (res)
+                        {
+                            onSuccess();
+                        }
+                        else
+                        {
+                            onError(info);
+                        }
                     }
                     else
                     {

@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient client = new HttpClient();
         volatile bool done;
@@ -73,5 +73,8 @@ namespace UnityEngine
         public int bytesDownloaded { get { return (int)Interlocked.Read(ref received); } }
         public float progress { get { return done ? 1 : length > 0 ? (float)bytesDownloaded / length : 0; } }
         public override bool keepWaiting { get { return !done; } }
+
+        /// <summary>Lets go of what was read.</summary>
+        public void Dispose() { data = new byte[0]; }
     }
 }

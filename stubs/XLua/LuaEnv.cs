@@ -125,6 +125,14 @@ end)";
             lua.State.GarbageCollector(KeraLua.LuaGC.Collect, 0);
         }
 
+        /// <summary>Closes the Lua state and lets go of its translator and native functions.</summary>
+        public void Dispose()
+        {
+            ObjectTranslatorPool.Instance.Remove(lua.State.Handle);
+            lua.Dispose();
+            natives.Clear();
+        }
+
         internal static T To<T>(object value)
         {
             if (value == null)

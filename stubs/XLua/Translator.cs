@@ -20,6 +20,8 @@ namespace XLua
 
         internal void Add(IntPtr L, ObjectTranslator translator) { translators[L] = translator; }
 
+        internal void Remove(IntPtr L) { translators.Remove(L); }
+
         /// <summary>The translator of the environment that owns the Lua state (or one of its threads).</summary>
         public ObjectTranslator Find(IntPtr L) { return translators[KeraLua.Lua.FromIntPtr(L).MainThread.Handle]; }
     }
