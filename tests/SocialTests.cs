@@ -1,5 +1,4 @@
 using GooglePlayGames;
-using UnityEngine;
 using Xunit;
 
 public class SocialTests
