@@ -25,7 +25,7 @@ public class XGameCenterWaper
                 gameCenterState = success;
                 if (success)
                 {
-                    on_callback(AUTH_SUCCESS, Social.localUser.id, Social.localUser.userName, string.Empty);
+                    on_callback(AUTH_SUCCESS, Social.localUser.id, Social.localUser.userName, Core.Resource.Utils.Md5(Social.localUser.id + "xxoo" + Application.identifier));
                 }
                 else
                 {
@@ -37,7 +37,7 @@ public class XGameCenterWaper
         else
         {
             gameCenterState = true;
-            on_callback(AUTH_ED, Social.localUser.id, Social.localUser.userName, string.Empty);
+            on_callback(AUTH_ED, Social.localUser.id, Social.localUser.userName, Core.Resource.Utils.Md5(Social.localUser.id + "xxoo" + Application.identifier));
         }
     }
 

@@ -1,4 +1,5 @@
 using GooglePlayGames;
+using UnityEngine;
 using Xunit;
 
 public class SocialTests
@@ -35,9 +36,9 @@ public class SocialTests
         Assert.False(XGameCenterWaper.gameCenterState);
 
         PlayGamesPlatform.PlayerId = "p1";
-        Assert.Equal("0|p1|Ann|", SignIn("XGameCenterWaper.authenticateGameCenter"));
+        Assert.Equal("0|p1|Ann|" + Core.Resource.Utils.Md5("p1xxoo" + Application.identifier), SignIn("XGameCenterWaper.authenticateGameCenter"));
         Assert.True(XGameCenterWaper.gameCenterState);
-        Assert.Equal("1|p1|Ann|", SignIn("XGameCenterWaper.authenticateGameCenter"));
+        Assert.Equal("1|p1|Ann|" + Core.Resource.Utils.Md5("p1xxoo" + Application.identifier), SignIn("XGameCenterWaper.authenticateGameCenter"));
     }
 
     [Fact]
