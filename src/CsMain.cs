@@ -44,12 +44,10 @@ public class CsMain : PersistentSingleton<CsMain> {
         
 		string tmppath = filepath;
 		filepath = UnityEngine.Application.persistentDataPath + "/" + tmppath.Replace ('.', '/') + ".lu";
-        byte[] all=null;
         if(File.Exists(filepath)
             && tmppath.IndexOf("HotConfig") == -1)
         {
-            all = File.ReadAllBytes(filepath);
-            return all;
+            return File.ReadAllBytes(filepath);
         }
 		filepath = UnityEngine.Application.streamingAssetsPath + "/" + tmppath.Replace ('.', '/') + ".lu";
         // WWW is used because streamingAssets is not always a plain file path, e.g. inside an
@@ -57,7 +55,7 @@ public class CsMain : PersistentSingleton<CsMain> {
         WWW www = new WWW(filepath);
         while(!www.isDone)
             System.Threading.Thread.Sleep(1);
-        all = www.error == null ? www.bytes : null;
+        byte[] all = www.error == null ? www.bytes : null;
         www.Dispose();
         return all;
     }
@@ -101,7 +99,7 @@ public class CsMain : PersistentSingleton<CsMain> {
     /// <summary>
     /// 初始化第三方sdk
     /// </summary>
-    void initInmobiAndUM() {
+    void initThirdSdks() {
         //初始化FB
         Core.PersistentSingleton<FacebookManager>.Instance.initFB();
 
@@ -111,9 +109,8 @@ public class CsMain : PersistentSingleton<CsMain> {
         //初始化AF
         if (AppConst.flyerID != "--")
         {
-            bool mIsdebug = AppConst.isDebug;
             AppsFlyer.setAppsFlyerKey("YOUR_APPSFLYER_DEV_KEY");
-            AppsFlyer.setIsDebug(mIsdebug);
+            AppsFlyer.setIsDebug(AppConst.isDebug);
             AppsFlyer.setAppID(AppConst.flyerID);
             AppsFlyer.init("YOUR_APPSFLYER_DEV_KEY");
         }
@@ -126,10 +123,9 @@ public class CsMain : PersistentSingleton<CsMain> {
         }
 
         //初始化GPG
-        bool mIsdebug2 = AppConst.isDebug;
 		GooglePlayGames.BasicApi.PlayGamesClientConfiguration mConfig = new GooglePlayGames.BasicApi.PlayGamesClientConfiguration.Builder().Build();
         GooglePlayGames.PlayGamesPlatform.InitializeInstance(mConfig);
-		GooglePlayGames.PlayGamesPlatform.DebugLogEnabled = mIsdebug2;
+		GooglePlayGames.PlayGamesPlatform.DebugLogEnabled = AppConst.isDebug;
         GooglePlayGames.PlayGamesPlatform.Activate();
 
         // 初始化HelpShift
@@ -160,7 +156,7 @@ public class CsMain : PersistentSingleton<CsMain> {
         luaEnv.AddLoader(new SignatureLoader(PUBLIC_KEY, loader));
 		preProgressCfg();
         // Must follow preProgressCfg, which supplies the SDK IDs and debug flag.
-        initInmobiAndUM();
+        initThirdSdks();
         
         // With a hot-update object, enterGame is left to be called later.
         if (hotUpdateGO != null) {
