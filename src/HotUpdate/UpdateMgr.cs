@@ -68,30 +68,24 @@ namespace HotUpdate
 
         string getUrlTimeVersion()
         {
-            return "?v=" + DateTime.Now.ToString("yyyyMMddHHmmss"); ;
+            return "?v=" + DateTime.Now.ToString("yyyyMMddHHmmss");
         }
 
 
         //========================二进制和字符串转换================================
         string binToString(string binStr)
         {
-            string charDate = string.Empty;
-
             var spDatas = binStr.Split(' ');
             var memary = new byte[spDatas.Length];
             for (var i = 0; i < spDatas.Length; i++)
             {
-                var m = byte.Parse(spDatas[i]);
-                memary[i] = m;
+                memary[i] = byte.Parse(spDatas[i]);
             }
-            charDate = Encoding.ASCII.GetString(memary);
-
-            return charDate;
+            return Encoding.ASCII.GetString(memary);
         }
 
         string stringTobin(string str)
         {
-            string res = string.Empty;
             byte[] b = Encoding.ASCII.GetBytes(str);
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < b.Length; i++)
@@ -107,8 +101,7 @@ namespace HotUpdate
                     sb.Append(Convert.ToString(b[i]));
                 }
             }
-            res = sb.ToString();
-            return res;
+            return sb.ToString();
         }
 
         /**
@@ -191,19 +184,14 @@ namespace HotUpdate
             var instPath = FileUtil.GetWritePath("_inst");
             FileHandleSample.Instance.readFileStringAboutReadOnly("v3/m_v_d", ver =>
                 {
-                    if (File.Exists((string) instPath))
+                    if (File.Exists(instPath))
                     {
                         FileHandleSample.Instance.readFileStringAboutWrite("_inst", instVer =>
                         {
                             XDebug.Log("版本ver, instVer：" + ver + " - " + instVer);
-                            if (string.Compare(ver.ToString(), instVer.ToString(), StringComparison.OrdinalIgnoreCase) !=
-                                0)
+                            if (string.Compare(ver, instVer, StringComparison.OrdinalIgnoreCase) != 0)
                             {
-                                var os = "win";
-                                os = AppConst.getSystemType();
-
-
-                                FileUtil.deleteDirs(os);
+                                FileUtil.deleteDirs(AppConst.getSystemType());
                                 FileUtil.deleteDirs("leo");
                                 FileUtil.deleteDirs("v");
                                 FileUtil.deleteDirs("info");
@@ -211,7 +199,7 @@ namespace HotUpdate
                                 FileUtil.deleteDirs("c347e2f1c99fe32d7eb6c7b4735facd2");
 
 
-                                FileUtil.Save(((string) ver).ToCharArray(), "_inst");
+                                FileUtil.Save(ver.ToCharArray(), "_inst");
                             }
 
                             checkCallback();
@@ -219,17 +207,14 @@ namespace HotUpdate
                     }
                     else
                     {
-                        var os = "win";
-                        os = AppConst.getSystemType();
-
-                        FileUtil.deleteDirs(os);
+                        FileUtil.deleteDirs(AppConst.getSystemType());
                         FileUtil.deleteDirs("leo");
                         FileUtil.deleteDirs("v");
                         FileUtil.deleteDirs("info");
                         FileUtil.deleteDirs("v3");
                         FileUtil.deleteDirs("c347e2f1c99fe32d7eb6c7b4735facd2");
 
-                        FileUtil.Save(((string) ver).ToCharArray(), "_inst");
+                        FileUtil.Save(ver.ToCharArray(), "_inst");
                         checkCallback();
                     }
                 }
@@ -506,8 +491,6 @@ namespace HotUpdate
 
         void remoteVersionList(Action<VersionList> callback)
         {
-            VersionList temp_remote_list;
-
             http_get(AppConst.UpdateResUrl, "info/vjbin" + m_v_d_md5, (result_list) =>
             {
                 string res = string.Empty;
@@ -530,8 +513,7 @@ namespace HotUpdate
                     remoteVersionList(callback);
                     return;
                 }
-                temp_remote_list = JsonUtility.FromJson<VersionList>(res);
-                callback(temp_remote_list);
+                callback(JsonUtility.FromJson<VersionList>(res));
             }, (error_state) =>
             {
                 _onProgressCallBack(PROGRESS_TAG.NotNetwork, null);
@@ -572,7 +554,6 @@ namespace HotUpdate
                 (req) =>
                 {
                     var memoryStream = new MemoryStream(req.bytes.ToArray());
-                    var length = memoryStream.Length;
                     var sr = new StreamReader(memoryStream, Encoding.UTF8);
                     var content = sr.ReadToEnd();
                     onSuccess(content);
@@ -619,7 +600,6 @@ namespace HotUpdate
                 {
                     var info = (DownloadInfo) req.userData;
                     bool res = false;
-                    long fileSize = 0;
                     var memoryStream = new MemoryStream();
                     memoryStream.Write(req.bytes.ToArray(), 0, req.bytes.Count);
                     memoryStream.Position = 0;
@@ -636,7 +616,6 @@ namespace HotUpdate
                     else if (string.Compare(valueMd5, info.md5, StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         memoryStream.Position = 0;
-                        fileSize = memoryStream.Length;
                         res = FileUtil.Save(memoryStream, savePath);
                         memoryStream.Close();
                         if (res)
@@ -669,7 +648,7 @@ namespace HotUpdate
                                            req.wwwResponse.progress); // (IOSoptimization:UnityEngine.WWW.progress 设置true 触发DownloadHandler时Content Length 会给0得不到文件大小)
                         if (size > info.contentSize)
                         {
-                            size = (long) info.contentSize;
+                            size = info.contentSize;
                         }
 
                         onProgress(req, size, info.contentSize);
