@@ -203,9 +203,9 @@ public class HelpShiftManager: PersistentSingleton<HelpShiftManager>
     //Called when user is not authenticated
     public void authenticationFailed(string serializedJSONUserData)
     {
-        var huser1 = Helpshift.HelpshiftJSONUtility.getHelpshiftUser(serializedJSONUserData);
+        var user = Helpshift.HelpshiftJSONUtility.getHelpshiftUser(serializedJSONUserData);
         var failureReason = Helpshift.HelpshiftJSONUtility.getAuthFailureReason(serializedJSONUserData);
-        Debug.Log("h-s: Authentication failed : " + huser1.identifier + " " + huser1.authToken + " , Reason : " + failureReason);
+        Debug.Log("h-s: Authentication failed : " + user.identifier + " " + user.authToken + " , Reason : " + failureReason);
     }
 }
 

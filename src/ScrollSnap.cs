@@ -251,8 +251,7 @@ public class ScrollSnap : UIBehaviour, IBeginDragHandler, IEndDragHandler
         if (time == 0){
             scrollRect.content.position = pos3;
         }else{
-            Tweener tweener = null;
-            tweener = scrollRect.content.DOMove(pos3,time);
+            Tweener tweener = scrollRect.content.DOMove(pos3,time);
             tweener.OnComplete(( ) =>
                 {
                     ExtrudeSnapCB();

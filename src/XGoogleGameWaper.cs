@@ -23,9 +23,9 @@ public class XGoogleGameWaper
                 if (success)
                 {
                     // PlayGamesLocalUser name cannot be used on IOS platform
-                    PlayGamesLocalUser pLayer = (PlayGamesLocalUser)Social.localUser;
+                    PlayGamesLocalUser player = (PlayGamesLocalUser)Social.localUser;
 
-                    on_callback(AUTH_SUCCESS, Social.localUser.id, Social.localUser.userName, pLayer.GetIdToken());
+                    on_callback(AUTH_SUCCESS, Social.localUser.id, Social.localUser.userName, player.GetIdToken());
                 }
                 else
                 {
@@ -36,8 +36,8 @@ public class XGoogleGameWaper
         }
         else
         {
-            PlayGamesLocalUser pLayer = (PlayGamesLocalUser)Social.localUser;
-            on_callback(AUTH_ED, Social.localUser.id, Social.localUser.userName, pLayer.GetIdToken());
+            PlayGamesLocalUser player = (PlayGamesLocalUser)Social.localUser;
+            on_callback(AUTH_ED, Social.localUser.id, Social.localUser.userName, player.GetIdToken());
         }
     }
 }

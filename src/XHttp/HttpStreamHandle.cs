@@ -33,8 +33,7 @@ namespace XHttp {
             // that yields nothing returns null and drops the partial record.
             VersionData data = new VersionData();
             //crc32
-            int ret = 0;
-            ret = this.Read(ref data.crc);
+            int ret = this.Read(ref data.crc);
             if (ret <= 0) {
                 return null;
             }
